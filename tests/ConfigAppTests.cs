@@ -6,6 +6,9 @@ using com.cydalix.pinsafe;
 using ConfigApp;
 using Xunit;
 
+// Windows Forms under Mono is not safe to use from parallel tests.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     /// <summary>

@@ -1,8 +1,11 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using System.Xml;
 using com.cydalix.pinsafe;
+using RegisterFilter;
 using Xunit;
 
 namespace Tests
@@ -101,6 +104,43 @@ namespace Tests
             Assert.Single(doc.SelectNodes("/configuration/system.webServer/modules/add"));
             Assert.NotNull(doc.SelectSingleNode("/configuration/system.web/membership/providers/add[@name='PINsafeMembership']"));
             Assert.False(new PINsafeSettings(false).LoadSettings(file));
+        }
+
+        [Fact]
+        public void LocationsTakeSavedPathsLeaveOutUncheckedAndSaveOnRegister()
+        {
+            ApplicationSettingsBase saved = (ApplicationSettingsBase)program.Assembly.GetType("RegisterFilter.Properties.Settings").GetProperty("Default").GetValue(null);
+            // Starts from no saved user settings: Mono keeps them in <local data>/<company>/Tests_*.
+            foreach (string company in Directory.GetDirectories(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)))
+            {
+                foreach (string folder in Directory.GetDirectories(company, "Tests_*"))
+                    Directory.Delete(folder, true);
+            }
+            saved.Reload();
+            saved["CentralAdminPath"] = central;
+            try
+            {
+                using (Locations locations = new Locations(site))
+                {
+                    Func<string, object> field = name => typeof(Locations).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(locations);
+                    ((CheckBox)field("chkToken")).Checked = false;
+                    Assert.Equal(site, locations.SiteLocation);
+                    Assert.Equal(central, locations.CentralLocation);
+                    Assert.Null(locations.SecurityTokenLocation);
+                    Assert.Equal("ADMembership", locations.ProviderName);
+
+                    typeof(Locations).GetMethod("btnApply_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(locations, new object[] { null, EventArgs.Empty });
+                    Assert.Equal(DialogResult.OK, locations.DialogResult);
+                }
+                saved.Reload();
+                Assert.Equal(central, saved["CentralAdminPath"]);
+                Assert.StartsWith("System.Web.Security.ActiveDirectoryMembershipProvider", (string)saved["ProviderStrongName"]);
+            }
+            finally
+            {
+                saved["CentralAdminPath"] = "";
+                saved.Save();
+            }
         }
     }
 }
