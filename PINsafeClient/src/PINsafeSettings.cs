@@ -14,6 +14,7 @@ namespace com.cydalix.pinsafe
     public class PINsafeSettings
     {
         private const String KEY_PREFIX = "PINsafe.";
+        private static readonly PropertyInfo[] PROPERTIES = typeof(PINsafeSettings).GetProperties();
 
         private String[] excludedPaths = new String[0];
 
@@ -108,7 +109,7 @@ namespace com.cydalix.pinsafe
                 if (appSettings == null)
                     appSettings = (XmlElement)doc.DocumentElement.AppendChild(doc.CreateElement("appSettings"));
 
-                foreach (PropertyInfo property in typeof(PINsafeSettings).GetProperties())
+                foreach (PropertyInfo property in PROPERTIES)
                 {
                     XmlElement entry = (XmlElement)appSettings.SelectSingleNode(EntryPath(property));
                     if (entry == null)
@@ -135,7 +136,7 @@ namespace com.cydalix.pinsafe
             XmlElement appSettings = doc.DocumentElement["appSettings"];
             if (appSettings != null)
             {
-                foreach (PropertyInfo property in typeof(PINsafeSettings).GetProperties())
+                foreach (PropertyInfo property in PROPERTIES)
                 {
                     XmlNode entry;
                     while ((entry = appSettings.SelectSingleNode(EntryPath(property))) != null)
@@ -151,12 +152,11 @@ namespace com.cydalix.pinsafe
         /// </summary>
         private bool LoadSettings(NameValueCollection values)
         {
-            PropertyInfo[] properties = typeof(PINsafeSettings).GetProperties();
-            if (!Array.Exists(properties, p => values[KEY_PREFIX + p.Name] != null))
+            if (!Array.Exists(PROPERTIES, p => values[KEY_PREFIX + p.Name] != null))
                 return false;
 
             SetDefaults();
-            foreach (PropertyInfo property in properties)
+            foreach (PropertyInfo property in PROPERTIES)
             {
                 String text = values[KEY_PREFIX + property.Name];
                 if (text == null)
