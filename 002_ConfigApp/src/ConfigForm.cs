@@ -279,19 +279,21 @@ namespace ConfigApp
             // A mismatched secret keeps the form open before any value is copied into settings.
             if (CheckSecret())
             {
-                // A second call after a save finds nothing different, because the earlier call
-                // already copied the values into settings.
+                // After Save the values are already in settings, so this finds nothing different.
                 if (CheckValues())
                 {
                     var res = MessageBox.Show("Save your changes before exiting?", "Program Closing", MessageBoxButtons.YesNoCancel);
                     switch (res)
                     {
                         case DialogResult.Yes:
-                            SaveSettings();
+                            // CheckValues has already copied the values, so write them as they are.
+                            settingsChanged = settings.SaveSettings(configFile);
                             break;
                         case DialogResult.No:
                             return true;
                         case DialogResult.Cancel:
+                            // Put back what the file holds, so the edits still count as unsaved.
+                            settings.LoadSettings(configFile);
                             return false;
                     }
                 }
