@@ -87,7 +87,7 @@ namespace RegisterFilter
 
                 // The web server is stopped before the config and assemblies are touched, so the
                 // worker processes release their hold on the cached libraries. It is restarted
-                // only after removal finishes, and each iisreset call blocks until it exits.
+                // after removal finishes, or fails, and each iisreset call blocks until it exits.
                 Process iisReset = new Process();
                 iisReset.StartInfo = new ProcessStartInfo("iisreset");
                 iisReset.StartInfo.Arguments = "/stop";
@@ -103,14 +103,19 @@ namespace RegisterFilter
                 try { settings.RemoveSettings(file); }
                 catch { }
                 
-                UnregisterFilter(file);
-                UninstallGac(binLocation);
-
-                iisReset = new Process();
-                iisReset.StartInfo = new ProcessStartInfo("iisreset");
-                iisReset.StartInfo.Arguments = "/start";
-                iisReset.Start();
-                iisReset.WaitForExit();
+                try
+                {
+                    UnregisterFilter(file);
+                    UninstallGac(binLocation);
+                }
+                finally
+                {
+                    iisReset = new Process();
+                    iisReset.StartInfo = new ProcessStartInfo("iisreset");
+                    iisReset.StartInfo.Arguments = "/start";
+                    iisReset.Start();
+                    iisReset.WaitForExit();
+                }
                 
                 return 1;
             }
