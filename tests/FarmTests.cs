@@ -85,7 +85,6 @@ namespace Tests
                 settings.SetDefaults();
                 settings.Secret = SECRET;
                 settings.ExcludedPaths = new[] { "/_layouts/SignOut.aspx" };
-                settings.LogoffUrl = site + "/_layouts/SignOut.aspx";
                 Assert.True(settings.SaveSettings(webConfig));
                 WaitFor(site + "/default.aspx", HttpStatusCode.Found);
 

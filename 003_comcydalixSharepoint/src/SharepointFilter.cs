@@ -79,9 +79,10 @@ namespace com.cydalix.Sharepoint
             }
 
             // This runs whether or not authentication was required. The logoff URL is itself
-            // excluded, so the sign-off request always gets here.
+            // excluded, so the sign-off request always gets here. Like the exclusion, it is matched
+            // against the request's path.
             String logoffUrl = settings.LogoffUrl.ToLower();
-            if (request.Url.OriginalString.ToLower().StartsWith(logoffUrl))
+            if (reqPath.ToLower().StartsWith(logoffUrl))
             {
                 // In order to logoff we need to remove the cookie and set the PINsafe cookie expiry to a date in the past
                 HttpCookie pinsafeCookie = request.Cookies[COOKIE_NAME];
