@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -37,6 +38,30 @@ namespace Tests
         private static void Call(ConfigForm form, string method, params object[] args)
         {
             typeof(ConfigForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+        }
+
+        /// <summary>
+        /// Runs the form's exit check and answers each message box it shows with the next answer.
+        /// </summary>
+        private static bool AllowExit(ConfigForm form, params DialogResult[] answers)
+        {
+            Queue<DialogResult> queue = new Queue<DialogResult>(answers);
+            using (Timer timer = new Timer { Interval = 200 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (Form open in Application.OpenForms)
+                    {
+                        if (open != form)
+                        {
+                            open.DialogResult = queue.Dequeue();
+                            break;
+                        }
+                    }
+                };
+                timer.Start();
+                return (bool)typeof(ConfigForm).GetMethod("AllowExit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+            }
         }
 
         private PINsafeSettings Saved()
@@ -83,6 +108,31 @@ namespace Tests
                 Control<ComboBox>(form, "drpUnknownUsers").SelectedIndex = 0;
                 Call(form, "SaveSettings");
                 Assert.False(Saved().AllowNonPINsafeUsers);
+                Assert.True(form.SettingsValid);
+
+                File.Delete(Path.Combine(site, "web.config"));
+                Control<TextBox>(form, "txtServer").Text = "third.local";
+                Call(form, "SaveSettings");
+                Assert.False(form.SettingsValid);
+            }
+        }
+
+        [Fact]
+        public void CloseKeepsEditsAfterCancelAndSavesThemOnYes()
+        {
+            PINsafeSettings settings = new PINsafeSettings(false);
+            settings.SetDefaults();
+            Assert.True(settings.SaveSettings(Path.Combine(site, "web.config")));
+
+            using (ConfigForm form = new ConfigForm { AppLocation = site })
+            {
+                Call(form, "ConfigForm_Load", form, EventArgs.Empty);
+                Control<TextBox>(form, "txtServer").Text = "other.local";
+                Assert.False(AllowExit(form, DialogResult.Cancel));
+                Assert.Equal("localhost", Saved().Server);
+                // Yes to saving, then No to restarting IIS.
+                Assert.True(AllowExit(form, DialogResult.Yes, DialogResult.No));
+                Assert.Equal("other.local", Saved().Server);
             }
         }
 

@@ -50,13 +50,14 @@ namespace ConfigApp
 
         /// <summary>
         /// settingsChanged is set only when something differed and the write succeeded; a failed
-        /// write leaves it false, so no restart is offered.
+        /// write leaves it false, so no restart is offered, and clears settingsValid.
         /// </summary>
         private void SaveSettings()
         {
             if (CheckValues())
             {
-                if (settings.SaveSettings(configFile))
+                settingsValid = settings.SaveSettings(configFile);
+                if (settingsValid)
                 {
                     settingsChanged = true;
                 }
@@ -287,7 +288,7 @@ namespace ConfigApp
                     {
                         case DialogResult.Yes:
                             // CheckValues has already copied the values, so write them as they are.
-                            settingsChanged = settings.SaveSettings(configFile);
+                            settingsValid = settingsChanged = settings.SaveSettings(configFile);
                             break;
                         case DialogResult.No:
                             return true;
@@ -297,7 +298,7 @@ namespace ConfigApp
                             return false;
                     }
                 }
-                // settingsValid only changes on load; SaveSettings does not update it.
+                // settingsValid is false when the last load or save failed.
                 if (!settingsValid)
                 {
                     MessageBox.Show("Unable to save settings changes to \"" + configFile + "\"", "Error saving changes", MessageBoxButtons.OK, MessageBoxIcon.Error);
