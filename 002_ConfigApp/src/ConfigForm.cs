@@ -335,7 +335,14 @@ namespace ConfigApp
             // Blocks the UI thread until iisreset finishes; "/noforce" lets it refuse to stop
             // services that do not stop cleanly.
             p.WaitForExit();
-            MessageBox.Show("IIS has been restarted", "Restart IIS", MessageBoxButtons.OK);
+            if (p.ExitCode == 0)
+            {
+                MessageBox.Show("IIS has been restarted", "Restart IIS", MessageBoxButtons.OK);
+            }
+            else
+            {
+                MessageBox.Show("IIS could not be restarted", "Restart IIS", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         private void btnSave_Click(object sender, EventArgs e)
