@@ -39,11 +39,14 @@ namespace ConfigApp
                     Description = "Please select the root folder for the Sharepoint application",
                     ShowNewFolderButton = false
                 };
-                // If the dialog is cancelled, location stays null and the load below is attempted
-                // anyway.
+                // Cancelling the dialog ends the program.
                 if (dlg.ShowDialog() == DialogResult.OK)
                 {
                     location = dlg.SelectedPath;
+                }
+                else
+                {
+                    return;
                 }
             }
             var cDlg = new ConfigForm
