@@ -35,9 +35,9 @@ namespace Tests
             return (T)typeof(ConfigForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
-        private static void Call(ConfigForm form, string method, params object[] args)
+        private static object Call(ConfigForm form, string method, params object[] args)
         {
-            typeof(ConfigForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+            return typeof(ConfigForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace Tests
                     }
                 };
                 timer.Start();
-                return (bool)typeof(ConfigForm).GetMethod("AllowExit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+                return (bool)Call(form, "AllowExit");
             }
         }
 
