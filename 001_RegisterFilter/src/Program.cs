@@ -394,7 +394,7 @@ namespace RegisterFilter
 
                 // Check if client and login dlls are already there
                 XmlNodeList safeControlsList = safeControls.GetElementsByTagName("SafeControl");
-                bool found = false, found1 = false;
+                bool found = false, foundLogin = false;
                 foreach (XmlElement safeControl in safeControlsList)
                 {
                     string value = safeControl.GetAttribute("Assembly");
@@ -406,8 +406,8 @@ namespace RegisterFilter
                         if (value.ToLower().StartsWith("pinsafeclient"))
                             found = true;
                         else if (value.ToLower().StartsWith("pinsafelogin"))
-                            found1 = true;
-                        if (found && found1)
+                            foundLogin = true;
+                        if (found && foundLogin)
                             break;
                     }
                 }
@@ -423,7 +423,7 @@ namespace RegisterFilter
                     modified = true;
                 }
 
-                if (!found1)
+                if (!foundLogin)
                 {
                     XmlElement safeControl = doc.CreateElement("SafeControl");
                     safeControl.SetAttribute("Assembly", "PINsafeLogin, Version=1.0.0.0, Culture=neutral, PublicKeyToken=7410363c6f9a59d4");
